@@ -3,6 +3,9 @@ using Mirror;
 using TMPro;
 public class NetworkRoomPlayerCustom : NetworkRoomPlayer
 {
+    public GameObject rdy;
+    public GameObject status;
+    public GameObject nametag;
     /// <summary>
     /// Read when the object is created, so a room manager must already be the singleton.
     /// </summary>
