@@ -227,7 +227,9 @@ public class Menu : MonoBehaviour
         listen=true;
         kbIndex=pass;
         foreach (Transform x in keybinds.transform){
-            x.GetComponentInChildren<Button>().interactable=false;
+            if(x.name!="Message"){
+                x.GetComponentInChildren<Button>().interactable=false;
+            }
         }
         prompt.SetActive(true);
     }
@@ -246,7 +248,7 @@ public class Menu : MonoBehaviour
                     KeyBindings.kb[changeKey]=kcode;
                     foreach (Transform t in keybinds.transform){
                         Debug.Log(t.name);
-                        if(t.name!="back"){
+                        if(t.name!="back"&&t.name!="Message"){
                             TextMeshProUGUI tile=t.Find("Label").GetComponent<TextMeshProUGUI>();
                             KeyCode code=KeyBindings.kb[(t.Find("Definition").GetComponent<TextMeshProUGUI>().text.ToLower().Trim())];
                             tile.text=code.ToString();
@@ -257,7 +259,9 @@ public class Menu : MonoBehaviour
             // Listening ends after any key press, even one matching no KeyCode.
             listen=false;
             foreach (Transform x in keybinds.transform){
-                x.GetComponentInChildren<Button>().interactable=true;
+                if(x.name!="Message"){
+                    x.GetComponentInChildren<Button>().interactable=true;
+                }
             }
             prompt.SetActive(false);
             KeyBindings.save();
