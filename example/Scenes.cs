@@ -90,7 +90,7 @@ public static class Scenes
             NetworkRoomPlayerCustom room = g.AddComponent<NetworkRoomPlayerCustom>();
             room.rdy = button("rdy", g.transform, () => room.CmdChangeReadyState(!room.readyToBegin)).gameObject;
             text("Text", room.rdy.transform, "");
-            room.status = text("status", g.transform, "Ready").gameObject;
+            room.status = text("status", g.transform, "Ready", false).gameObject;
             room.nametag = text("nametag", g.transform, "").gameObject;
         });
 
