@@ -87,6 +87,12 @@ public static class Program
             Console.WriteLine("panels: " + string.Join(", ", canvas.transform.Cast<Transform>().Where(c => c.gameObject.activeSelf)
                 .Select(c => c.name + (c.childCount > 0 ? " " + c.Cast<Transform>().Count(x => x.gameObject.activeSelf) + "/" + c.childCount : ""))));
         }
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.GetComponent<Collider>() || t.GetComponent<Rigidbody>()))
+        {
+            Rigidbody r = t.GetComponent<Rigidbody>();
+            Console.WriteLine("world: " + t.name + " " + t.position + (r && r.isKinematic ? " kinematic" : r && r.velocity != Vector3.zero ? " moving" : "")
+                + (t.GetComponent<Enemy>() ? " health " + t.GetComponent<Enemy>().health : t.GetComponent<Player>() ? " health " + t.GetComponent<Player>().health : ""));
+        }
         GameObject models = GameObject.Find("UIGuns/Models");
         if (models) Console.WriteLine("UIGuns/Models: " + string.Join(", ", models.transform.Cast<Transform>().Where(m => m.gameObject.activeSelf).Select(m => m.name)));
         foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => Host.triggers(a).Count > 0))

@@ -42,7 +42,6 @@ namespace Mirror
             try
             {
                 TcpListener l = new TcpListener(IPAddress.Any, port);
-                l.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 l.Start();
                 listener = l;
                 return true;
