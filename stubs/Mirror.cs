@@ -74,6 +74,7 @@ namespace Mirror
         public static bool isConnected { get; private set; }
         public static NetworkConnection connection { get; private set; }
 
+        // With no address, the host's own client, connected at once.
         internal static void connect(string address, int port)
         {
             if (address != null)
