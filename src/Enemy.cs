@@ -16,11 +16,14 @@ public class Enemy : NetworkBehaviour
             return;
         }
         Player target = null;
+        float nearest = float.MaxValue;
         foreach (Player p in FindObjectsOfType<Player>())
         {
-            if (p.health > 0 && (target == null || Vector3.Distance(p.transform.position, transform.position) < Vector3.Distance(target.transform.position, transform.position)))
+            float distance = Vector3.Distance(p.transform.position, transform.position);
+            if (p.health > 0 && distance < nearest)
             {
                 target = p;
+                nearest = distance;
             }
         }
         cooldown -= Time.deltaTime;
@@ -28,7 +31,7 @@ public class Enemy : NetworkBehaviour
         {
             return;
         }
-        if (Vector3.Distance(target.transform.position, transform.position) > reach)
+        if (nearest > reach)
         {
             transform.position = Vector3.MoveTowards(transform.position, target.transform.position, speed * Time.deltaTime);
         }
