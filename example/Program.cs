@@ -98,7 +98,7 @@ public static class Program
         foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => Host.triggers(a).Count > 0))
             Console.WriteLine(path(a.transform) + " trigger: " + string.Join(", ", Host.triggers(a).Distinct()));
         if (UnityEngine.Object.FindObjectsOfType<PlayableDirector>().Any(p => p.state == PlayState.Playing)) Console.WriteLine("cutscene playing");
-        if (EventSystem.current && EventSystem.current.currentSelectedGameObject)
+        if (EventSystem.current && EventSystem.current.currentSelectedGameObject && EventSystem.current.currentSelectedGameObject.activeInHierarchy)
             Console.WriteLine("selected: " + path(EventSystem.current.currentSelectedGameObject.transform));
         Console.WriteLine("screen: " + Screen.currentResolution + (Screen.fullScreen ? ", full screen" : ", windowed") + ", quality " + QualitySettings.GetQualityLevel());
     }

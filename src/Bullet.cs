@@ -58,7 +58,7 @@ public class Bullet : NetworkBehaviour
             if(hit.transform.GetComponent<Player>()){
                 hit.transform.GetComponent<Player>().hurt(_damage, (transform.position-hit.point));
                 GameObject blood = Instantiate(Resources.Load<GameObject>("Prefabs/Blood"),hit.point,Quaternion.identity);
-                blood.transform.LookAt(hit.normal * 5);
+                blood.transform.LookAt(hit.point + hit.normal * 5);
                 NetworkServer.Spawn(blood, this.connectionToClient);
             }
             // if enemy, damage enemy
@@ -67,7 +67,7 @@ public class Bullet : NetworkBehaviour
                 if(hit.transform.GetComponent<Enemy>().health > 0){
                     hit.transform.GetComponent<Enemy>().rpchurt(damage, hit.point);
                     GameObject blood = Instantiate(Resources.Load<GameObject>("Prefabs/Blood"),hit.point,Quaternion.identity);
-                    blood.transform.LookAt(hit.normal * 5);
+                    blood.transform.LookAt(hit.point + hit.normal * 5);
                     NetworkServer.Spawn(blood, this.connectionToClient);
                 }
             }

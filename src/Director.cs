@@ -18,6 +18,7 @@ public class Director : NetworkBehaviour
     public float funds;
     [SyncVar]
     public int killed;
+    [SyncVar]
     public float relief;
     [SyncVar]
     bool holdOn;
@@ -166,8 +167,9 @@ public class Director : NetworkBehaviour
         
         //Waves/Cutscene
 
+        // Once the game is over (cutscene or game end) the server runs no more waves or end checks.
         if(isServer){
-            if(NetworkServer.active){
+            if(NetworkServer.active&&!gameOver){
                 waveCheck();
 
                 // The round ends once the dead count reaches the number of players, so with 3
@@ -179,7 +181,7 @@ public class Director : NetworkBehaviour
         }
 
         // The P key lets the host trigger the cutscene at any time.
-        if(Input.GetKey(KeyCode.P)&&isServer){
+        if(Input.GetKeyDown(KeyCode.P)&&isServer){
             
             RpcCutScene();
         }
@@ -303,6 +305,7 @@ public class Director : NetworkBehaviour
         FindObjectOfType<Store>().closeShop();
         FindObjectOfType<Canvas>().transform.Find("GameOver").gameObject.SetActive(true);
         FindObjectOfType<Canvas>().transform.Find("GameOver").GetComponent<Animator>().SetTrigger("end");
+        gameOver = true;
 
     }
 
@@ -360,10 +363,10 @@ public class Director : NetworkBehaviour
 
             Enemy[] enemies = FindObjectsOfType<Enemy>();
             if(enemies.Length<amount){
-                // Refills stop once the kills plus the living enemies reach the wave total, so the
-                // total is never passed by a new batch.
+                // Refills stop once the kills plus the living enemies reach the wave total, and a
+                // batch is cut to what is left of it, so the total is never passed.
                 if(killed+enemies.Length<maxEnemies){
-                    int spawnConverted = amount - enemies.Length;
+                    int spawnConverted = Mathf.Min(amount - enemies.Length, maxEnemies - killed - enemies.Length);
                     for(int i =0; i <spawnConverted; i++){
 
                         // Each axis offset is 20 to 24 in a random direction, placing enemies in a
@@ -371,7 +374,7 @@ public class Director : NetworkBehaviour
                         float x = Random.Range(20, 25) * (Random.Range(0,2)*2-1);
                         float y = Random.Range(20, 25) * (Random.Range(0,2)*2-1);
 
-                        Vector3 spawnLoc = new Vector3(x, player.transform.position.y, y);
+                        Vector3 spawnLoc = new Vector3(player.transform.position.x + x, player.transform.position.y, player.transform.position.z + y);
                         
                         SpawnZomb(spawnLoc);
                     }

@@ -57,7 +57,8 @@ public class Menu : MonoBehaviour
         // applies the reverse mapping.
         qual.value=QualitySettings.GetQualityLevel()-3;
         //Network Cleanup
-        if(NetworkClient.isConnected){
+        // A host's own client is connected too, so it is stopped with its server.
+        if(NetworkClient.isConnected&&!NetworkServer.active){
             NetworkManager.singleton.StopClient();
         }else if(NetworkServer.active){
             NetworkManager.singleton.StopHost();
@@ -152,25 +153,22 @@ public class Menu : MonoBehaviour
         if(!NetworkClient.active){
             switch(num){
                 case 0: //host
-                if(!string.IsNullOrEmpty(multi.transform.Find("Port/TextBox").GetComponent<TMP_InputField>().text.Trim())){
-                    // An unparsable port throws here; values above 65535 wrap when cast to ushort,
-                    // e.g. 70000 becomes 4464.
-                    GameObject.Find("Networker").GetComponent<TelepathyTransport>().port=(ushort)(int.Parse(multi.transform.Find("Port/TextBox").GetComponent<TMP_InputField>().text.Trim()));
+                if(ushort.TryParse(multi.transform.Find("Port/TextBox").GetComponent<TMP_InputField>().text.Trim(),out ushort port)){
+                    GameObject.Find("Networker").GetComponent<TelepathyTransport>().port=port;
                     PlayerPrefs.SetString("port",multi.transform.Find("Port/TextBox").GetComponent<TMP_InputField>().text.Trim());
                 }else{
-                    // An empty port box falls back to 7777, and that default is not saved.
+                    // An empty port box, or one that holds no port, falls back to 7777, and that
+                    // default is not saved.
                     GameObject.Find("Networker").GetComponent<TelepathyTransport>().port=7777;
                 }
                 NetworkManager.singleton.StartHost();
                 break;
                 case 1: //join
-                // The check reads the displayed text object, but the address used is the input
-                // field's text.
-                if(multi.transform.Find("IpAddress/TextBox/Text Area/Text").GetComponent<TextMeshProUGUI>().text.Trim()!=""){
+                if(multi.transform.Find("IpAddress/TextBox").GetComponent<TMP_InputField>().text.Trim()!=""){
                     NetworkManager.singleton.networkAddress=multi.transform.Find("IpAddress/TextBox").GetComponent<TMP_InputField>().text.Trim();
                     PlayerPrefs.SetString("ip",NetworkManager.singleton.networkAddress);
-                    if(!string.IsNullOrEmpty(multi.transform.Find("Port/TextBox").GetComponent<TMP_InputField>().text.Trim())){
-                        GameObject.Find("Networker").GetComponent<TelepathyTransport>().port=(ushort)(int.Parse(multi.transform.Find("Port/TextBox").GetComponent<TMP_InputField>().text.Trim()));
+                    if(ushort.TryParse(multi.transform.Find("Port/TextBox").GetComponent<TMP_InputField>().text.Trim(),out port)){
+                        GameObject.Find("Networker").GetComponent<TelepathyTransport>().port=port;
                         PlayerPrefs.SetString("port",multi.transform.Find("Port/TextBox").GetComponent<TMP_InputField>().text.Trim());
                     }else{
                         GameObject.Find("Networker").GetComponent<TelepathyTransport>().port=7777;

@@ -22,11 +22,18 @@ public class NetworkRoomPlayerCustom : NetworkRoomPlayer
         }
         status.SetActive(readyToBegin);
         
-        // The name tag is set only once, from the local Steam name, on every room player entry.
-        if(nameGet){
-            nametag.GetComponentInChildren<TextMeshProUGUI>().text=SteamScript.GetName();
+        // The local entry sends its Steam name once; every entry shows the name its own player sent.
+        if(nameGet&&isLocalPlayer){
+            CmdSetName(SteamScript.GetName());
             nameGet=false;
         }
+        nametag.GetComponentInChildren<TextMeshProUGUI>().text=playerName;
     }
     private bool nameGet=true;
+    [SyncVar]
+    public string playerName;
+    [Command]
+    void CmdSetName(string name){
+        playerName=name;
+    }
 }

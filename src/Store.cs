@@ -108,14 +108,14 @@ public class Store : NetworkBehaviour
                     child.GetComponent<Button>().interactable = true;
                     if (child.Find("name").GetComponent<TextMeshProUGUI>().text.Contains("Health"))
                     {
-                        if (UnityEngine.Object.FindObjectOfType<Player>().health >= 3)
+                        if (nid.GetComponent<Player>().health >= 3)
                         {
                             child.GetComponent<Button>().interactable = false;
                         }
                     }
                     else if (child.Find("name").GetComponent<TextMeshProUGUI>().text.Contains("Bombs"))
                     {
-                        if (UnityEngine.Object.FindObjectOfType<Player>().bombs >= 4)
+                        if (nid.GetComponent<Player>().bombs >= 4)
                         {
                             child.GetComponent<Button>().interactable = false;
                         }
@@ -154,6 +154,8 @@ public class Store : NetworkBehaviour
             {
                 Destroy(item.gameObject);
             }
+            // Destroy waits for the end of the frame; detached, the old items are not taken for the new.
+            shop.transform.DetachChildren();
         }
         foreach (KeyValuePair<string, float> e in stock)
         {
@@ -205,6 +207,8 @@ public class Store : NetworkBehaviour
         {
             stock.Remove(Weapons.guns[i].name + i.ToString());
         }
+        // A copy drops the freed slots, so guns added back keep their order for ElementAt.
+        stock = new Dictionary<string, float>(stock);
     }
 }
 

@@ -159,15 +159,19 @@ namespace Mirror
         public void StopHost()
         {
             NetworkServer.stop();
-            NetworkClient.stop();
+            StopClient();
             foreach (GameObject o in NetworkServer.spawned) Destroy(o);
             NetworkServer.spawned.Clear();
-            ClientScene.ready = false;
-            ClientScene.localPlayer = null;
             numPlayers = 0;
         }
 
-        public void StopClient() { StopHost(); }
+        // Stops the local client alone; a host's server keeps running.
+        public void StopClient()
+        {
+            NetworkClient.stop();
+            ClientScene.ready = false;
+            ClientScene.localPlayer = null;
+        }
     }
 
     public class NetworkRoomManager : NetworkManager

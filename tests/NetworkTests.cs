@@ -62,6 +62,7 @@ public class NetworkTests : Game
         Assert.DoesNotContain("status", lobby);
         Assert.Matches(new Regex(@"RoomPlayer\(Clone\)/nametag: testName\d{3}"), lobby);
         run("click RoomPlayer(Clone)/rdy");
+        Assert.Single(new Regex(@"nametag: testName").Matches(show()));
         Assert.Contains("RoomPlayer(Clone)/rdy/Text: Cancel", show());
         Assert.Contains("RoomPlayer(Clone)/status: Ready", show());
         run("click RoomPlayer(Clone)/rdy");

@@ -59,6 +59,20 @@ public class RoundTests : Game
             Assert.Contains("Wave: " + (wave + 1) + "/4", show());
         }
         Assert.Contains("cutscene playing", show());
+        Assert.Equal(1, Host.plays(find<PlayableDirector>()));
+    }
+
+    [Fact]
+    public void RefillsComeAroundTheHostUpToTheWaveTotal()
+    {
+        round(7809);
+        player.transform.position = new Vector3(50, 0, 50);
+        foreach (Enemy e in all<Enemy>().Take(3)) e.rpchurt(e.health, e.transform.position);
+        run("", "");
+        Assert.All(all<Enemy>().Skip(3), e => { Assert.InRange(Math.Abs(e.transform.position.x - 50), 20, 24); Assert.InRange(Math.Abs(e.transform.position.z - 50), 20, 24); });
+        foreach (Enemy e in all<Enemy>()) e.rpchurt(e.health, e.transform.position);
+        run("", "");
+        Assert.Equal(12 - 9, all<Enemy>().Length);
     }
 
     [Fact]
@@ -187,7 +201,10 @@ public class RoundTests : Game
         Assert.False(player.GetComponent<Collider>().enabled);
         string end = show();
         Assert.Contains("Canvas/GameOver trigger: end", end);
+        Assert.Single(Host.triggers(find<Animator>()));
         Assert.Equal(3, find<Store>().stock.Count);
+        run("key B", "click Canvas/Shop/StoreItem2");
+        Assert.Contains("Canvas/Shop/StoreItemGun3/price: " + Weapons.guns[1].cost, show());
     }
 
     [Fact]
