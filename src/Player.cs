@@ -17,10 +17,6 @@ public class Player : NetworkBehaviour
     Director director;
     Store store;
 
-    // On the engine, Mirror's weaver writes these from the [SyncVar] fields.
-    public Gun Networkgun { get { return gun; } set { gun = value; } }
-    public float Networkhealth { get { return health; } set { health = value; } }
-
     void Awake()
     {
         gun = Weapons.guns[0];
@@ -109,7 +105,7 @@ public class Player : NetworkBehaviour
     public void hurt(float damage, Vector3 direction)
     {
         bool alive = health > 0;
-        Networkhealth = health - damage;
+        health -= damage;
         GetComponent<Rigidbody>().velocity += direction.normalized * damage;
         if (isLocalPlayer)
         {

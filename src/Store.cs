@@ -33,7 +33,7 @@ public class Store : NetworkBehaviour
             switch (num)
             {
                 case 0:
-                    player.Networkhealth = Mathf.Clamp(player.health + 1, 0, 3);
+                    player.health = Mathf.Clamp(player.health + 1, 0, 3);
                     UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
                     UnityEngine.Object.FindObjectOfType<Director>().healthCheck();
                     break;
@@ -47,7 +47,7 @@ public class Store : NetworkBehaviour
                     UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
                     break;
                 case 3:
-                    player.Networkgun = Weapons.guns[1];
+                    player.gun = Weapons.guns[1];
                     player.clip = player.gun.mag;
                     CmdGunPass(player.gameObject, Weapons.guns[1]);
                     UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
@@ -56,7 +56,7 @@ public class Store : NetworkBehaviour
                     stock.Add(Weapons.guns[1].name + "1", Weapons.guns[1].cost);
                     break;
                 case 4:
-                    player.Networkgun = Weapons.guns[2];
+                    player.gun = Weapons.guns[2];
                     player.clip = player.gun.mag;
                     CmdGunPass(player.gameObject, Weapons.guns[2]);
                     UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
@@ -65,7 +65,7 @@ public class Store : NetworkBehaviour
                     stock.Add(Weapons.guns[2].name + "2", Weapons.guns[2].cost);
                     break;
                 case 5:
-                    player.Networkgun = Weapons.guns[3];
+                    player.gun = Weapons.guns[3];
                     player.clip = player.gun.mag;
                     CmdGunPass(player.gameObject, Weapons.guns[3]);
                     UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
@@ -86,13 +86,13 @@ public class Store : NetworkBehaviour
     [Command(ignoreAuthority = true)]
     public void CmdGunPass(GameObject player, Gun newGun)
     {
-        player.GetComponent<Player>().Networkgun = newGun;
+        player.GetComponent<Player>().gun = newGun;
         rpcGunPass(player, newGun);
     }
     [ClientRpc]
     void rpcGunPass(GameObject player, Gun newGun)
     {
-        player.GetComponent<Player>().Networkgun = newGun;
+        player.GetComponent<Player>().gun = newGun;
         player.GetComponent<Player>().CmdgunSwap();
     }
     public void Shop(bool open)
