@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using TextAsset=UnityEngine.TextAsset;
 using UnityEngine.UI;
 using Mirror;
 using TMPro;
