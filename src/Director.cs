@@ -160,7 +160,7 @@ public class Director : NetworkBehaviour
             }
 
             // Keeps selected within the button list. With zero buttons the upper bound is -1.
-            selected = Mathf.Clamp(selected, 0, (float)buttons.Count-1);
+            selected = Mathf.Clamp(selected, 0, buttons.Count-1);
             lastStick = Mathf.RoundToInt(Input.GetAxis("Vertical"));
         }
 

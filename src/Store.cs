@@ -14,8 +14,7 @@ public class Store : NetworkBehaviour
     public Dictionary<string, float> stock = new Dictionary<string, float>() { { "Health", 2000 }, { "Bombs", 1000 }, { "Ammo", 500 } };
     void Start()
     {
-        var ps = UnityEngine.Object.FindObjectsOfType<Player>();
-        foreach (Player p in ps)
+        foreach (Player p in FindObjectsOfType<Player>())
         {
             if (p.isLocalPlayer)
             {
@@ -29,28 +28,28 @@ public class Store : NetworkBehaviour
     public void Purchase(int num, NetworkIdentity n)
     {
         var player = n.gameObject.GetComponent<Player>();
-        if (UnityEngine.Object.FindObjectOfType<Director>().funds >= stock.ElementAt(num).Value) { 
+        if (FindObjectOfType<Director>().funds >= stock.ElementAt(num).Value) { 
             switch (num)
             {
                 case 0:
                     player.health = Mathf.Clamp(player.health + 1, 0, 3);
-                    UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
-                    UnityEngine.Object.FindObjectOfType<Director>().healthCheck();
+                    FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
+                    FindObjectOfType<Director>().healthCheck();
                     break;
                 case 1:
-                    player.bombs = Mathf.Clamp(player.bombs += 2, 0, 4);
-                    UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
-                    UnityEngine.Object.FindObjectOfType<Director>().bombCheck();
+                    player.bombs = Mathf.Clamp(player.bombs + 2, 0, 4);
+                    FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
+                    FindObjectOfType<Director>().bombCheck();
                     break;
                 case 2:
                     player.gun.pool += player.gun.mag*4;
-                    UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
+                    FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
                     break;
                 case 3:
                     player.gun = Weapons.guns[1];
                     player.clip = player.gun.mag;
                     CmdGunPass(player.gameObject, Weapons.guns[1]);
-                    UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
+                    FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
                     stock.Remove(Weapons.guns[1].name + "1");
                     Weapons.guns[1] = Weapons.generate();
                     stock.Add(Weapons.guns[1].name + "1", Weapons.guns[1].cost);
@@ -59,7 +58,7 @@ public class Store : NetworkBehaviour
                     player.gun = Weapons.guns[2];
                     player.clip = player.gun.mag;
                     CmdGunPass(player.gameObject, Weapons.guns[2]);
-                    UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
+                    FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
                     stock.Remove(Weapons.guns[2].name + "2");
                     Weapons.guns[2] = Weapons.generate();
                     stock.Add(Weapons.guns[2].name + "2", Weapons.guns[2].cost);
@@ -68,14 +67,13 @@ public class Store : NetworkBehaviour
                     player.gun = Weapons.guns[3];
                     player.clip = player.gun.mag;
                     CmdGunPass(player.gameObject, Weapons.guns[3]);
-                    UnityEngine.Object.FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
+                    FindObjectOfType<Director>().funds -= stock.ElementAt(num).Value;
                     stock.Remove(Weapons.guns[3].name + "3");
                     Weapons.guns[3] = Weapons.generate();
                     stock.Add(Weapons.guns[3].name + "3", Weapons.guns[3].cost);
                     break;
             }
-            var ps = UnityEngine.Object.FindObjectsOfType<Player>();
-            foreach (Player p in ps)
+            foreach (Player p in FindObjectsOfType<Player>())
             {
                 p.CmdgunSwap();
             }
@@ -120,7 +118,7 @@ public class Store : NetworkBehaviour
                             child.GetComponent<Button>().interactable = false;
                         }
                     }
-                    if (int.Parse(child.transform.Find("price").GetComponent<TextMeshProUGUI>().text) > UnityEngine.Object.FindObjectOfType<Director>().funds)
+                    if (int.Parse(child.transform.Find("price").GetComponent<TextMeshProUGUI>().text) > FindObjectOfType<Director>().funds)
                     {
                         child.transform.Find("price").GetComponent<TextMeshProUGUI>().color = Color.red;
                     }
@@ -147,7 +145,7 @@ public class Store : NetworkBehaviour
         float y = 100;
         int i = 0;
         int ix = 0;
-        shop = UnityEngine.Object.FindObjectOfType<Canvas>().transform.Find("Shop").gameObject;
+        shop = FindObjectOfType<Canvas>().transform.Find("Shop").gameObject;
         if (shop.transform.childCount > 0)
         {
             foreach (Transform item in shop.transform)
@@ -227,9 +225,9 @@ public static class Weapons
         int m = Mathf.RoundToInt(UnityEngine.Random.Range(1, 40));
         float fr = UnityEngine.Random.Range(0.1f, 1f);
         int d = Mathf.RoundToInt(5 * UnityEngine.Random.Range(2, 20));
-        bool pen = System.Convert.ToBoolean(RChance(0.3f));
-        bool spread = System.Convert.ToBoolean(RChance(0.3f));
-        bool auto = System.Convert.ToBoolean(RChance(0.3f));
+        bool pen = RChance(0.3f);
+        bool spread = RChance(0.3f);
+        bool auto = RChance(0.3f);
         Gun gun = new Gun(n, m, fr, 50, d, pen, spread, auto);
         gun.name = Namer.create(gun);
         gun.setType();
