@@ -366,8 +366,8 @@ public class Director : NetworkBehaviour
                 // Refills stop once the kills plus the living enemies reach the wave total, and a
                 // batch is cut to what is left of it, so the total is never passed.
                 if(killed+enemies.Length<maxEnemies){
-                    int spawnConverted = Mathf.Min(amount - enemies.Length, maxEnemies - killed - enemies.Length);
-                    for(int i =0; i <spawnConverted; i++){
+                    int spawnCount = Mathf.Min(amount - enemies.Length, maxEnemies - killed - enemies.Length);
+                    for(int i =0; i <spawnCount; i++){
 
                         // Each axis offset is 20 to 24 in a random direction, placing enemies in a
                         // band around the host player and never right next to them.

@@ -67,7 +67,7 @@ public class Menu : MonoBehaviour
         setRes();
     }
     private List<Button> buttons;
-    private int temp=0;
+    private int lastStick=0;
     void Update(){
         desRes=settings.transform.Find("Resolution").GetComponent<TMP_Dropdown>().captionText.text.ToString();
         if(Input.GetJoystickNames().Length>0){
@@ -77,7 +77,7 @@ public class Menu : MonoBehaviour
             Cursor.visible=false;
             // Moves the selection only when the rounded stick value changes, so holding the stick
             // steps once instead of every frame.
-            if(temp!=Mathf.RoundToInt(Input.GetAxis("Vertical"))){
+            if(lastStick!=Mathf.RoundToInt(Input.GetAxis("Vertical"))){
                 // Subtracted because pushing up gives a positive axis but should move to an
                 // earlier button.
                 selected-=Mathf.RoundToInt(Input.GetAxis("Vertical"));
@@ -86,7 +86,7 @@ public class Menu : MonoBehaviour
             // index.
             selected=Mathf.Clamp(selected,0,buttons.Count-1);
             buttons[Mathf.RoundToInt(selected)].Select();
-            temp=Mathf.RoundToInt(Input.GetAxis("Vertical"));
+            lastStick=Mathf.RoundToInt(Input.GetAxis("Vertical"));
         }else{
             Cursor.visible=true;
         }
@@ -246,9 +246,9 @@ public class Menu : MonoBehaviour
                     foreach (Transform t in keybinds.transform){
                         Debug.Log(t.name);
                         if(t.name!="back"&&t.name!="Message"){
-                            TextMeshProUGUI tile=t.Find("Label").GetComponent<TextMeshProUGUI>();
+                            TextMeshProUGUI label=t.Find("Label").GetComponent<TextMeshProUGUI>();
                             KeyCode code=KeyBindings.kb[(t.Find("Definition").GetComponent<TextMeshProUGUI>().text.ToLower().Trim())];
-                            tile.text=code.ToString();
+                            label.text=code.ToString();
                         }
                     }
                 }
