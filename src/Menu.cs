@@ -69,7 +69,7 @@ public class Menu : MonoBehaviour
     private List<Button> buttons;
     private int lastStick=0;
     void Update(){
-        desRes=settings.transform.Find("Resolution").GetComponent<TMP_Dropdown>().captionText.text.ToString();
+        desRes=settings.transform.Find("Resolution").GetComponent<TMP_Dropdown>().captionText.text;
         if(Input.GetJoystickNames().Length>0){
             foreach(string n in Input.GetJoystickNames()){
                 Debug.Log("Controller:"+n);
